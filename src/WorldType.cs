@@ -1,0 +1,5 @@
+public enum WorldType
+{
+	Darkworld,
+	Lightworld
+}
