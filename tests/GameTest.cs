@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts the engine afresh with no saved progress and plays the scenes the host builds.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly List<string> sounds = new List<string>();
+	protected readonly List<string> logs = new List<string>();
+
+	protected GameTest()
+	{
+		Engine.Reset();
+		PlayerPrefs.DeleteAll();
+		Scenes.Register();
+		GameModel.instance.CurrentWorldType = WorldType.Darkworld;
+		GameModel.instance.levelSelectMode = LevelSelectMode.Select;
+		Engine.OnSound += OnSound;
+		Engine.OnLog += logs.Add;
+	}
+
+	public void Dispose()
+	{
+		Engine.OnSound -= OnSound;
+		Engine.OnLog -= logs.Add;
+		Engine.Reset();
+	}
+
+	void OnSound(AudioSource source) => sounds.Add(source.clip.name);
+
+	protected static PlayerController Player => Scenes.game.player;
+	protected static LevelBuilder Level => Scenes.level;
+
+	protected static void Run(float seconds) => Engine.Run(seconds);
+
+	protected static void Play(string levelName)
+	{
+		GameModel.instance.currentLevel = LevelDatabase.Get.levels.IndexOf(levelName);
+		Application.LoadLevel("Game");
+		Run(0.05f);
+	}
+
+	protected static void Place(float x, float y) => Player.transform.position = new Vector3(x, y, 0);
+
+	protected static void Key(KeyCode key, float seconds)
+	{
+		Input.SetKey(key, true);
+		Run(seconds);
+		Input.SetKey(key, false);
+		Run(0.02f);
+	}
+
+	// Mouse button 0 at a world point, held for the given time.
+	protected static void Touch(float x, float y, float hold = 0)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
+		Input.SetMouseButton(0, true);
+		Run(Math.Max(hold, 0.02f));
+		Input.SetMouseButton(0, false);
+		Run(0.02f);
+	}
+}
