@@ -178,11 +178,12 @@ public class LevelBuilder : MonoBehaviour
 		}
 	}
 
+	// At once, so that the last level's controller is gone before the next one starts.
 	void Clear()
 	{
 		if (levelRoot != null)
 		{
-			Destroy(levelRoot.gameObject);
+			DestroyImmediate(levelRoot.gameObject);
 		}
 		enemies.Clear();
 		exitPoints.Clear();

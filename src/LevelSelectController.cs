@@ -45,6 +45,8 @@ public class LevelSelectController : MonoBehaviour
 
 			if (i > unlocked)
 			{
+				box.SetLocked(true);
+				box.SetLightLocked(true);
 				box.MakeHidden();
 				box.UseFadedConnector();
 			}

@@ -30,7 +30,8 @@ public class SoundWave
 	private SoundType type;
 
 	/// <summary>
-	/// Footsteps, taps and water alert monsters; every sound but a monster's own may reveal one.
+	/// Footsteps, taps and water alert monsters; they and sneaking may reveal one. A monster's own
+	/// waves and death waves do neither.
 	/// </summary>
 	public SoundType Type
 	{
@@ -39,7 +40,7 @@ public class SoundWave
 		{
 			type = value;
 			shouldAlertEnemy = value == SoundType.FOOTSTEP || value == SoundType.WATER;
-			canRevealEnemies = value != SoundType.ENEMY;
+			canRevealEnemies = value != SoundType.ENEMY && value != SoundType.DEATH;
 		}
 	}
 

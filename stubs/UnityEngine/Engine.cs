@@ -211,7 +211,7 @@ namespace UnityEngine
 		}
 
 		// Every component of the tree gets its OnDisable and OnDestroy before any of them is gone.
-		static void DestroyNow(Object o)
+		internal static void DestroyNow(Object o)
 		{
 			var doomed = new List<Component>();
 			Collect(o, doomed);

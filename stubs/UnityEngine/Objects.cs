@@ -24,6 +24,7 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
 			Engine.Clone((GameObject)original, t => { t.position = position; t.rotation = rotation; });
 		public static void Destroy(Object obj) => Engine.destroyQueue.Add(obj);
+		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object obj) => ((obj as Component)?.gameObject ?? (GameObject)obj).keep = true;
 	}
 
