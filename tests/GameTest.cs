@@ -20,6 +20,7 @@ public abstract class GameTest : IDisposable
 		Scenes.Register();
 		GameModel.instance.CurrentWorldType = WorldType.Darkworld;
 		GameModel.instance.levelSelectMode = LevelSelectMode.Select;
+		GameModel.instance.currentLevel = 0;
 		Engine.OnSound += OnSound;
 		Engine.OnLog += logs.Add;
 	}
@@ -37,6 +38,13 @@ public abstract class GameTest : IDisposable
 	protected static LevelBuilder Level => Scenes.level;
 
 	protected static void Run(float seconds) => Engine.Run(seconds);
+
+	// Runs frames until the condition holds, for at most the given time.
+	protected static bool RunUntil(Func<bool> condition, float seconds)
+	{
+		for (int frames = (int)(seconds * 60); frames > 0 && !condition(); frames--) Engine.Step();
+		return condition();
+	}
 
 	protected static void Play(string levelName)
 	{

@@ -1,0 +1,344 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class PlayTests : GameTest
+{
+	[Fact]
+	public void WalkingLeavesFootprintsAndWavesSneakingFewerShorterOnesAndStandingStillAPair()
+	{
+		Play("test");
+		Input.SetKey(KeyCode.RightArrow, true);
+		Run(0.4f);
+		float walkSpeed = Player.rigidbody2D.velocity.magnitude;
+		List<SoundWave> walk = Level.activeSoundWaves.FindAll(w => w.Type == SoundType.FOOTSTEP);
+		Input.SetKey(KeyCode.LeftShift, true);
+		Run(0.62f);
+		float sneakSpeed = Player.rigidbody2D.velocity.magnitude;
+		List<SoundWave> sneak = Level.activeSoundWaves.FindAll(w => w.Type == SoundType.SNEAK);
+		Input.SetKey(KeyCode.RightArrow, false);
+		Input.SetKey(KeyCode.LeftShift, false);
+
+		Assert.Equal(20, walk.Count);
+		Assert.Equal(10, sneak.Count);
+		Assert.True(sneak[0].maxLifetime < walk[0].maxLifetime);
+		Assert.InRange(sneakSpeed, 4, walkSpeed * 0.6f);
+		Assert.Equal(2, Player.footsteps.Count);
+		Run(2);
+		Assert.Equal(4, Player.footsteps.Count);
+	}
+
+	[Fact]
+	public void ALongerTapSendsMoreAndLongerWavesWithTheSoundOfItsCutoff()
+	{
+		Play("test");
+		Key(KeyCode.Space, 0.1f);
+		List<SoundWave> soft = new List<SoundWave>(Level.activeSoundWaves);
+		Run(1);
+		Key(KeyCode.Space, 1.2f);
+		List<SoundWave> hard = Level.activeSoundWaves;
+
+		Assert.True(hard.Count > soft.Count + 40);
+		Assert.True(hard[0].maxLifetime > soft[0].maxLifetime * 4);
+		Assert.Equal(new[] { "tap_soft", "tap_hard" }, sounds.FindAll(s => s.StartsWith("tap")));
+	}
+
+	[Fact]
+	public void WavesBounceOffWallsTakeTheExitColourFadeAndDieAtTheirLifetime()
+	{
+		Play("test");
+		Place(44, 20);
+		Key(KeyCode.Space, 0.02f);
+		Run(0.26f);
+		Color exit = Level.renderOptions.exitColor;
+
+		Assert.Contains(Level.activeSoundWaves, w => w.bouncesLeft < 4 && w.currentPosition.x < 50 && w.currentPosition.y < 30);
+		SoundWave inExit = Level.activeSoundWaves.Find(w => Level.exitPoints[0].rect.Contains(w.currentPosition));
+		Assert.Equal((exit.r, exit.g, exit.b), (inExit.lineColor.r, inExit.lineColor.g, inExit.lineColor.b));
+		Assert.InRange(inExit.lineColor.a, 0.01f, 0.9f);
+		Run(0.3f);
+		Assert.Empty(Level.activeSoundWaves);
+	}
+
+	[Fact]
+	public void ReachingTheExitUnlocksTheNextLevelWithoutAStar()
+	{
+		Play("level2");
+		Place(45, 0);
+		Run(1.5f);
+		Assert.Equal(2, GameModel.instance.UnlockedLevel);
+		Assert.False(GameModel.instance.IsStarred(1, WorldType.Darkworld));
+		Assert.Equal("LevelSelect", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ATrapKillsWithItsSoundsAndWavesAndTheLevelStartsAgain()
+	{
+		Play("level2");
+		Place(14, 0);
+		Run(0.1f);
+		Assert.True(Player.isDead);
+		Assert.False(Scenes.game.pauseButton.activeSelf);
+		Assert.Contains(Level.activeSoundWaves, w => w.Type == SoundType.DEATH);
+		Run(1.6f);
+
+		Assert.Equal(new[] { "trap", "trap_death" }, sounds.FindAll(s => s.StartsWith("trap")));
+		Assert.False(Player.isDead);
+		Assert.Equal(new Vector3(-40, 0, 0), Player.transform.position);
+		Assert.True(Scenes.game.pauseButton.activeSelf);
+		Assert.True(Scenes.game.screenFlasher.enabled);
+	}
+
+	[Fact]
+	public void AMonsterWalksToAnAlertingSoundAndKillsOnContact()
+	{
+		Play("level3");
+		Enemy monster = Level.enemies[0];
+		Place(14, 20);
+		Key(KeyCode.Space, 0.02f);
+		Run(0.5f);
+		Assert.True(monster.isEngaged);
+		Assert.True(monster.transform.position.x < 25);
+		Assert.True(Engine.Find<AudioSource>().Find(s => s.clip.name == "monster_loop").volume > 0);
+
+		Assert.True(RunUntil(() => Player.isDead, 3));
+		Run(0.6f);
+		Assert.Contains("enemy_eat", sounds);
+		Assert.Contains(Level.activeSoundWaves, w => w.Type == SoundType.DEATH);
+	}
+
+	[Fact]
+	public void PickedUpRocksAreThrownLandWithAWaveAndStayUnlockedAfterAWin()
+	{
+		Play("level2");
+		Key(KeyCode.RightArrow, 0.5f);
+		Assert.Equal(9999, Player.rockCount);
+		Assert.Empty(Level.rockPickups);
+		Run(1);
+		Vector3 from = Player.transform.position;
+		Key(KeyCode.R, 0.02f);
+		Assert.Equal(9998, Player.rockCount);
+		Run(2.5f);
+		Assert.Contains("rock_hit", sounds);
+		Assert.Contains(Level.activeSoundWaves, w => w.shouldAlertEnemy && w.originalPosition.x > from.x + 5);
+
+		Place(45, 0);
+		Run(1.5f);
+		Play("level3");
+		Assert.Equal(100, Player.rockCount);
+	}
+
+	[Fact]
+	public void WaterSlowsThePlayerAndLeavingItRestoresTheSpeed()
+	{
+		Play("level2");
+		Place(-15, 10);
+		Run(0.1f);
+		Assert.True(Player.isInWater);
+		Assert.Equal(100, Player.walkSpeed);
+		Assert.Contains(Level.activeSoundWaves, w => w.Type == SoundType.WATER);
+		Place(-5, 10);
+		Run(0.1f);
+		Assert.Equal(200, Player.walkSpeed);
+		Assert.Equal(new[] { "water_enter", "water_exit" }, sounds.FindAll(s => s.StartsWith("water")));
+	}
+
+	[Fact]
+	public void AMoverTogglesItsNamedObjectAtAWaypointAndCrushesThePlayer()
+	{
+		Play("level3");
+		HiddenArea door = Level.GetNamedObject("door").GetComponent<HiddenArea>();
+		AudioSource loop = Engine.Find<AudioSource>().Find(s => s.clip.name == "mover_loop");
+		Run(0.1f);
+		Assert.Equal(0, loop.volume);
+		Place(12, 23);
+		Run(4.9f);
+		Assert.InRange(loop.volume, 0.5f, 1);
+		Run(0.2f);
+		Assert.False(door.IsActive);
+		Run(1.3f);
+		Place(5, 28);
+		Assert.True(RunUntil(() => Player.isDead, 9));
+		Assert.Contains("crushed", sounds);
+	}
+
+	[Fact]
+	public void EnteringASwitchTogglesEverySwitchableItTargets()
+	{
+		Play("switchsneak");
+		T Get<T>(string name) => Level.GetNamedObject(name).GetComponent<T>();
+		HiddenArea rubble = Get<HiddenArea>("rubble");
+		Assert.False(rubble.sprite.renderer.enabled);
+		Assert.False(Get<Enemy>("guard").collider2D.enabled);
+		Place(-17, 0);
+		Run(0.1f);
+
+		Assert.True(rubble.IsActive);
+		Assert.True(rubble.sprite.renderer.enabled);
+		Assert.True(Get<Enemy>("guard").collider2D.enabled);
+		Assert.False(Get<Trap>("gate").IsActive);
+		Assert.False(Get<DeepWater>("pool").IsActive);
+		Assert.False(Get<ObjectMover>("slider").enabled);
+		Assert.False(Get<FootstepGenerator>("steps").IsActive);
+		Assert.True(Get<ExitPoint>("exit").IsActive);
+		Assert.True(Get<ScreenShaker>("shake").IsActive);
+		Assert.NotEqual(new Vector3(0, 0, -10), Camera.main.transform.position);
+		Assert.Contains("switch", sounds);
+	}
+
+	[Fact]
+	public void AGroundBlendsItsFootstepsInFromItsOuterToItsInnerRect()
+	{
+		Play("level3");
+		Place(-33, 0);
+		Run(0.05f);
+		Assert.Equal(0.5f, Player.customFootstepScaler, 3);
+		Place(-20, 0);
+		Key(KeyCode.RightArrow, 0.4f);
+		Assert.Equal(1, Player.customFootstepScaler);
+		Assert.Contains(sounds, s => s.StartsWith("gravel"));
+		Assert.DoesNotContain(sounds, s => s.StartsWith("step"));
+		Place(-45, 0);
+		Run(0.05f);
+		Assert.Equal(0, Player.customFootstepScaler);
+		Assert.Equal(0, Player.numCustomGrounds);
+	}
+
+	[Fact]
+	public void TreasureIsPickedUpAndGivesTheLevelItsStar()
+	{
+		Play("level2");
+		Place(3, 23);
+		Run(0.05f);
+		Assert.True(Player.collectedTreasure);
+		Assert.Empty(Level.treasures);
+		Assert.Contains("treasure", sounds);
+		Place(45, 0);
+		Run(1.5f);
+		Assert.True(GameModel.instance.IsStarred(1, WorldType.Darkworld));
+	}
+
+	[Fact]
+	public void PauseStopsGameTimeAndInput()
+	{
+		Play("test");
+		Touch(480, 350);
+		Assert.True(Scenes.game.IsPaused);
+		float time = Time.time;
+		Key(KeyCode.RightArrow, 0.5f);
+		Assert.Equal(time, Time.time);
+		Assert.Equal(-40, Player.transform.position.x);
+		Touch(480, 350);
+		Assert.False(Scenes.game.IsPaused);
+		Key(KeyCode.RightArrow, 0.5f);
+		Assert.True(Player.transform.position.x > -38);
+	}
+
+	[Fact]
+	public void TutorialTextClearsAfterItsHoldAndATapShowsAllTheIntroLetters()
+	{
+		Play("level1");
+		Run(1);
+		List<tk2dTextMesh> lines = new List<tk2dTextMesh>(Scenes.game.introText.GetComponentsInChildren<tk2dTextMesh>());
+		Assert.Equal(2, lines.Count);
+		Assert.Contains(lines, l => l.GetAlphaForCharacter(l.NumTotalCharacters() - 1) < 1);
+		Touch(0, 0);
+		Run(0.4f);
+		Assert.All(lines, l => Assert.Equal(1, l.GetAlphaForCharacter(l.NumTotalCharacters() - 1)));
+		Assert.Empty(Level.activeSoundWaves);
+
+		Play("level2");
+		Key(KeyCode.RightArrow, 0.5f);
+		Run(2.5f);
+		Assert.StartsWith("Rocks!", Scenes.game.tutorialTextMesh.textMesh.text);
+		Run(4);
+		Assert.Equal("", Scenes.game.tutorialTextMesh.textMesh.text);
+	}
+
+	[Fact]
+	public void TheScreenFlashFadesAwayAndTheCameraShakeSettles()
+	{
+		Play("test");
+		Transform camera = Camera.main.transform;
+		Scenes.game.screenFlasher.FlashColor(Color.red, 1);
+		Scenes.game.cameraShaker.Shake(2, 2);
+		Run(0.5f);
+		Assert.InRange(Scenes.game.screenFlasher.renderer.sharedMaterial.color.a, 0.4f, 0.6f);
+		Assert.NotEqual(new Vector3(0, 0, -10), camera.position);
+		Run(0.6f);
+		Assert.False(Scenes.game.screenFlasher.enabled);
+		Assert.False(Scenes.game.screenFlasher.renderer.enabled);
+		Assert.Equal(new Vector3(0, 0, -10), camera.position);
+	}
+
+	[Fact]
+	public void SneakWavesRevealAMonsterWithoutAlertingItAndOtherRevealingWavesAreCut()
+	{
+		Play("level3");
+		Enemy monster = Level.enemies[0];
+		Color enemy = Level.renderOptions.enemyColor;
+		Level.MakeSound(new Vector3(20, 20, 0), 20, 1, Color.white, Vector2.zero, SoundType.SNEAK);
+		Run(0.1f);
+		Assert.False(monster.isEngaged);
+		SoundWave revealed = Level.activeSoundWaves.Find(w => w.Type == SoundType.ENEMY);
+		Assert.InRange(revealed.lifetime, 0.5f, 1);
+		Assert.Equal((enemy.r, enemy.g, enemy.b), (revealed.lineColor.r, revealed.lineColor.g, revealed.lineColor.b));
+
+		Level.MakeSound(new Vector3(20, 20, 0), 20, 1, Color.white, Vector2.zero, SoundType.FOOTSTEP);
+		Run(0.1f);
+		Assert.True(monster.isEngaged);
+		Assert.Contains(Level.activeSoundWaves, w => w.Type == SoundType.ENEMY && w.maxLifetime == 1 && w.lifetime < 0.2f);
+	}
+
+	[Fact]
+	public void FootprintsFadeUnderTheirCapThenGoBackToThePool()
+	{
+		Play("test");
+		Input.SetKey(KeyCode.LeftShift, true);
+		Key(KeyCode.RightArrow, 0.65f);
+		Input.SetKey(KeyCode.LeftShift, false);
+		FootprintController print = Player.footsteps[0];
+		Assert.Equal(0.3f, print.sprite.Alpha, 2);
+		Run(2.5f);
+		Assert.InRange(print.sprite.Alpha, 0.1f, 0.25f);
+		Run(3);
+		Assert.DoesNotContain(print, Player.footsteps);
+		Assert.False(print.gameObject.activeSelf);
+		Assert.Contains(print.gameObject, Level.footprintPool.PooledObjects);
+	}
+
+	[Fact]
+	public void LoadingALevelAgainReplacesItsObjectsAndAMissingNameWarnsUnlessAllowed()
+	{
+		Play("level3");
+		Enemy first = Level.enemies[0];
+		Key(KeyCode.Space, 0.02f);
+		Scenes.game.LoseLevel();
+		Assert.True(first == null);
+		Assert.Single(Level.enemies);
+		Assert.Empty(Level.activeSoundWaves);
+		Assert.Same(Level.enemies[0].gameObject, Level.GetNamedObject("monster"));
+
+		Assert.Null(Level.GetNamedObject("nothing", true));
+		Assert.DoesNotContain(logs, l => l.Contains("nothing"));
+		Assert.Null(Level.GetNamedObject("nothing"));
+		Assert.Contains(logs, l => l.Contains("no object named nothing"));
+	}
+
+	[Fact]
+	public void WinningAnOlderLevelKeepsProgressAndTheLightWorldCountsItsOwn()
+	{
+		GameModel.instance.UnlockedLevel = 5;
+		Play("level2");
+		Place(45, 0);
+		Run(1.5f);
+		Assert.Equal(5, GameModel.instance.UnlockedLevel);
+
+		GameModel.instance.CurrentWorldType = WorldType.Lightworld;
+		Play("level2");
+		Place(45, 0);
+		Run(1.5f);
+		Assert.Equal(2, GameModel.instance.UnlockedLightLevel);
+		Assert.Equal(5, GameModel.instance.UnlockedLevel);
+	}
+}
