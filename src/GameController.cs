@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
 /// Runs the Game scene: builds the current level, starts the player at its start, shows the
@@ -25,7 +26,6 @@ public class GameController : MonoBehaviour
 
 	void Start()
 	{
-		Time.timeScale = 1;
 		levelController.levelName = LevelDatabase.Get.levels[GameModel.instance.currentLevel];
 		StartLevel();
 		StartCoroutine(LevelTextSequence());
@@ -64,7 +64,8 @@ public class GameController : MonoBehaviour
 		}
 		if (level.levelData.Contains("hand"))
 		{
-			player.tutorialHand.movement = new Vector2(System.Convert.ToSingle(level.levelData.GetList("hand")[0]), System.Convert.ToSingle(level.levelData.GetList("hand")[1]));
+			List<object> hand = level.levelData.GetList("hand");
+			player.tutorialHand.movement = new Vector2(System.Convert.ToSingle(hand[0]), System.Convert.ToSingle(hand[1]));
 		}
 	}
 

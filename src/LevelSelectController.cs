@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Lays out a level box per open level, joined to the one before, and the next level hidden behind
-/// a faded connector. A drag swipes the row sideways; a tap on an open box plays its level.
+/// Lays out a box per level, joined to the one before, with the level after the last open one
+/// hidden behind a faded connector. A drag swipes the row sideways; a tap on an open box plays it.
 /// </summary>
 public class LevelSelectController : MonoBehaviour
 {
@@ -31,7 +31,7 @@ public class LevelSelectController : MonoBehaviour
 		List<string> levels = LevelDatabase.Get.levels;
 		Transform previous = null;
 
-		for (int i = 0; i < levels.Count && i <= unlocked + 1; i++)
+		for (int i = 0; i < levels.Count; i++)
 		{
 			GameObject boxObject = Instantiate(levelBoxPrefab) as GameObject;
 			boxObject.name = levels[i];
@@ -43,14 +43,7 @@ public class LevelSelectController : MonoBehaviour
 			boxObject.SetActive(true);
 			box.Init(levels[i], i, i);
 
-			if (i > unlocked)
-			{
-				box.SetLocked(true);
-				box.SetLightLocked(true);
-				box.MakeHidden();
-				box.UseFadedConnector();
-			}
-			else if (levels[i] == LevelDatabase.Get.testLevel)
+			if (levels[i] == LevelDatabase.Get.testLevel)
 			{
 				box.MakeTestLevel();
 			}
@@ -60,6 +53,11 @@ public class LevelSelectController : MonoBehaviour
 				box.SetStarred(model.IsStarred(i, WorldType.Darkworld));
 				box.SetLightLocked(!model.HasCompletedDarkWorld || i > model.UnlockedLightLevel);
 				box.SetLightStarred(model.IsStarred(i, WorldType.Lightworld));
+				if (i == unlocked + 1)
+				{
+					box.MakeHidden();
+					box.UseFadedConnector();
+				}
 			}
 			boxes.Add(box);
 			previous = boxObject.transform;

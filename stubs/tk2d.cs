@@ -56,10 +56,9 @@ public class tk2dUIItem : MonoBehaviour
 	public event Action OnDown, OnRelease, OnClick;
 	public tk2dUITouch Touch;
 
-	internal void Fire(Action action) => action?.Invoke();
-	internal void Down() => Fire(OnDown);
-	internal void Release() => Fire(OnRelease);
-	internal void Click() => Fire(OnClick);
+	internal void Down() => OnDown?.Invoke();
+	internal void Release() => OnRelease?.Invoke();
+	internal void Click() => OnClick?.Invoke();
 }
 
 public class tk2dUIManager : MonoBehaviour

@@ -63,12 +63,12 @@ public abstract class GameTest : IDisposable
 		Run(0.02f);
 	}
 
-	// Mouse button 0 at a world point, held for the given time.
-	protected static void Touch(float x, float y, float hold = 0)
+	// A tap of mouse button 0 at a world point.
+	protected static void Touch(float x, float y)
 	{
 		Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
 		Input.SetMouseButton(0, true);
-		Run(Math.Max(hold, 0.02f));
+		Run(0.02f);
 		Input.SetMouseButton(0, false);
 		Run(0.02f);
 	}

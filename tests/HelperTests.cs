@@ -70,7 +70,7 @@ public class HelperTests : GameTest
 	{
 		var mover = Make<ConstantMovement>();
 		mover.movement = new Vector3(3, 0, 0);
-		var follower = Make<Transform>().gameObject.AddComponent<CopyPosition>();
+		var follower = new GameObject("Follower").AddComponent<CopyPosition>();
 		follower.target = mover.transform;
 		Run(2);
 		Assert.InRange(mover.transform.position.x, 5.9f, 6.1f);
@@ -80,7 +80,7 @@ public class HelperTests : GameTest
 	[Fact]
 	public void RealTimeWaitFinishesWhileTimeIsStopped()
 	{
-		var host = Make<MeshRenderer>().gameObject.AddComponent<ScreenShaker>();
+		var host = Make<ConstantMovement>();
 		bool done = false;
 		host.StartCoroutine(Wait(CoroutineUtil.WaitForRealSeconds(1), () => done = true));
 		Time.timeScale = 0;

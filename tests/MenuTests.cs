@@ -76,11 +76,14 @@ public class MenuTests : GameTest
 		GameModel.instance.GotoLevelSelect(LevelSelectMode.Unlock, 0, 1);
 		Run(0.05f);
 		List<LevelBox> boxes = Engine.Find<LevelBox>().FindAll(b => b.gameObject.activeSelf);
-		Assert.Equal(3, boxes.Count);
+		Assert.Equal(LevelDatabase.Get.levels.Count, boxes.Count);
 		Assert.True(boxes[0].starIcon.gameObject.activeSelf);
 		Assert.True(boxes[1].isLocked);
 		Assert.Equal(0.5f, boxes[2].lockIcon.Alpha);
 		Assert.True(boxes[2].connectorLineFade.gameObject.activeSelf);
+		Assert.True(boxes[3].isLocked);
+		Assert.False(boxes[3].connectorLineFade.gameObject.activeSelf);
+		Assert.True(boxes[boxes.Count - 1].testLevelIcon.activeSelf);
 
 		Touch(0, 0);
 		Assert.Equal("LevelSelect", Application.loadedLevelName);
@@ -127,8 +130,8 @@ public class MenuTests : GameTest
 		PressPlay();
 		Assert.Equal("LevelSelect", Application.loadedLevelName);
 		List<LevelBox> boxes = Engine.Find<LevelBox>().FindAll(b => b.gameObject.activeSelf);
-		Assert.Equal(3, boxes.Count);
-		Assert.False(boxes[1].isLightLocked);
+		Assert.False(boxes[1].isLocked || boxes[1].isLightLocked);
+		Assert.False(boxes[2].isLocked);
 		Assert.True(boxes[2].isLightLocked);
 	}
 }
