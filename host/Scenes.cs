@@ -13,7 +13,6 @@ public static class Scenes
 	public static GameController game;
 	public static LevelBuilder level;
 	public static TitleController title;
-	public static LevelSelectController levelSelect;
 
 	public static void Register()
 	{
@@ -258,8 +257,7 @@ public static class Scenes
 	{
 		Basics();
 		Obj("Music").AddComponent<BackgroundMusic>().audioClip = Clip("title_music", 60);
-		levelSelect = Obj("LevelSelect").AddComponent<LevelSelectController>();
-		levelSelect.levelBoxPrefab = LevelBoxPrefab();
+		Obj("LevelSelect").AddComponent<LevelSelectController>().levelBoxPrefab = LevelBoxPrefab();
 	}
 
 	/// <summary>One line: time, scene, level, player, waves, footprints, enemies, progress, world, pause and tutorial text.</summary>

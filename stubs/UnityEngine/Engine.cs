@@ -437,7 +437,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public static Camera main => Engine.Find<Camera>().Find(c => c.CompareTag("MainCamera") && c.gameObject.activeInHierarchy);
-		public bool orthographic = true;
 
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
