@@ -62,7 +62,12 @@ public class GameModel
 
 	public bool HasCompletedDarkWorld
 	{
-		get { return UnlockedLevel >= LevelDatabase.Get.levels.Count; }
+		get
+		{
+			// The test level is always open, so it is not one to win.
+			LevelDatabase database = LevelDatabase.Get;
+			return UnlockedLevel >= database.levels.Count - (database.levels.Contains(database.testLevel) ? 1 : 0);
+		}
 	}
 
 	public bool IsStarred(int level, WorldType world)

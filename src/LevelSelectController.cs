@@ -68,7 +68,11 @@ public class LevelSelectController : MonoBehaviour
 		{
 			for (int i = model.levelSelectFrom + 1; i <= model.levelSelectTo && i < boxes.Count; i++)
 			{
-				StartCoroutine(UnlockSequence(boxes[i], isLightWorld));
+				// The test box is always open and takes no unlock.
+				if (levels[i] != LevelDatabase.Get.testLevel)
+				{
+					StartCoroutine(UnlockSequence(boxes[i], isLightWorld));
+				}
 			}
 		}
 	}

@@ -88,6 +88,15 @@ public class ObjectMover : MonoBehaviour, ISwitchable {
     }
   }
 
+  void OnDestroy()
+  {
+    if (sound != null && sound.audioSource != null)
+    {
+      sound.setLoop(false);
+      sound.stop();
+    }
+  }
+
   public void SetWaypoint(ObjectMoverWaypoint waypoint) {
     this.waypoints = new ObjectMoverWaypoint[] { waypoint };
     StartWaypoint();

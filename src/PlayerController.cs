@@ -258,6 +258,13 @@ public class PlayerController : MonoBehaviour {
 		isStanding = false;
 		isSneaking = false;
 		isInWater = false;
+		walkSpeed = originalWalkSpeed;
+		sneakSpeed = originalSneakSpeed;
+		distanceBetweenFootsteps = originalDistanceBetweenFootsteps;
+		distanceBetweenSneakFootsteps = originalDistanceBetweenSneakFootsteps;
+		numCustomGrounds = 0;
+		customFootstepScaler = 0;
+		collectedTreasure = false;
 
 		isDead = false;
 

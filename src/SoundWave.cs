@@ -20,7 +20,7 @@ public class SoundWave
 	public float lineWidth;
 	public float originalLineWidth;
 
-	// Bits of the active sound areas the wave is in; see ISoundArea.AreaType.
+	// Bits of the active sound areas the wave has crossed; see ISoundArea.AreaType.
 	public uint soundArea;
 	public bool scaleColor = true;
 	public Color color;
@@ -73,13 +73,13 @@ public class SoundWave
 			currentPosition += (Vector3)step;
 		}
 
-		soundArea = level.GetSoundArea(currentPosition);
+		soundArea |= level.GetSoundArea(currentPosition);
 		UpdateAreaColor();
 		return true;
 	}
 
 	/// <summary>
-	/// The wave shows the colour of the area it is in (an exit before a trap before water), else its
+	/// The wave shows the colour of the areas it has crossed (an exit before a trap before water), else its
 	/// own; it fades with its remaining life where scaleColor is set.
 	/// </summary>
 	public void UpdateAreaColor()

@@ -21,6 +21,7 @@ public abstract class GameTest : IDisposable
 		GameModel.instance.CurrentWorldType = WorldType.Darkworld;
 		GameModel.instance.levelSelectMode = LevelSelectMode.Select;
 		GameModel.instance.currentLevel = 0;
+		LocalizationManager.CurrentLanguage = SystemLanguage.English;
 		Engine.OnSound += OnSound;
 		Engine.OnLog += logs.Add;
 	}

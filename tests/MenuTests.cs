@@ -111,10 +111,18 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void ACompletedDarkWorldTurnsTheTitleToTheLightWorldAndItsInversionQuadTweensIn()
+	public void WinningTheLastLevelTurnsTheTitleToTheLightWorldAndItsInversionQuadTweensIn()
 	{
-		GameModel.instance.UnlockedLevel = LevelDatabase.Get.levels.Count;
+		GameModel.instance.UnlockedLevel = 6;
 		GameModel.instance.UnlockedLightLevel = 1;
+		Play("watertrap");
+		Place(45, 0);
+		Run(3.6f);
+		Assert.Equal("LevelSelect", Application.loadedLevelName);
+		LevelBox testBox = Engine.Find<LevelBox>().FindLast(b => b.gameObject.activeSelf);
+		Assert.True(testBox.testLevelIcon.activeSelf);
+		Assert.False(testBox.starIcon.gameObject.activeSelf || testBox.lockIcon.gameObject.activeSelf);
+
 		OpenTitle(true);
 		Run(0.05f);
 		Assert.Equal(WorldType.Lightworld, GameModel.instance.CurrentWorldType);

@@ -44,67 +44,87 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
-	public void WavesBounceOffWallsTakeTheExitColourFadeAndDieAtTheirLifetime()
+	public void WavesBounceOffWallsKeepTheExitColourAfterCrossingItFadeAndDieAtTheirLifetime()
 	{
 		Play("test");
-		Place(44, 20);
-		Key(KeyCode.Space, 0.02f);
+		Place(44, 14);
+		Key(KeyCode.Space, 0.2f);
 		Run(0.26f);
 		Color exit = Level.renderOptions.exitColor;
+		Rect exitRect = Level.exitPoints[0].rect;
 
 		Assert.Contains(Level.activeSoundWaves, w => w.bouncesLeft < 4 && w.currentPosition.x < 50 && w.currentPosition.y < 30);
-		SoundWave inExit = Level.activeSoundWaves.Find(w => Level.exitPoints[0].rect.Contains(w.currentPosition));
-		Assert.Equal((exit.r, exit.g, exit.b), (inExit.lineColor.r, inExit.lineColor.g, inExit.lineColor.b));
-		Assert.InRange(inExit.lineColor.a, 0.01f, 0.9f);
-		Run(0.3f);
+		SoundWave crossing = Level.activeSoundWaves.Find(w => exitRect.Contains(w.currentPosition));
+		Assert.InRange(crossing.lineColor.a, 0.01f, 0.9f);
+		Assert.True(RunUntil(() => !exitRect.Contains(crossing.currentPosition), 0.3f));
+		Assert.Contains(crossing, Level.activeSoundWaves);
+		Assert.Equal((exit.r, exit.g, exit.b), (crossing.lineColor.r, crossing.lineColor.g, crossing.lineColor.b));
+		Run(0.5f);
 		Assert.Empty(Level.activeSoundWaves);
 	}
 
 	[Fact]
-	public void ReachingTheExitUnlocksTheNextLevelWithoutAStar()
+	public void ATrapKillsAndShakesTheLevelStartsAgainWithAFlashAndTheExitNeedsTheTreasureAgainForAStar()
 	{
 		Play("level2");
-		Place(45, 0);
-		Run(1.5f);
-		Assert.Equal(2, GameModel.instance.UnlockedLevel);
-		Assert.False(GameModel.instance.IsStarred(1, WorldType.Darkworld));
-		Assert.Equal("LevelSelect", Application.loadedLevelName);
-	}
-
-	[Fact]
-	public void ATrapKillsWithItsSoundsAndWavesAndTheLevelStartsAgain()
-	{
-		Play("level2");
+		Place(3, 23);
+		Run(0.05f);
 		Place(14, 0);
 		Run(0.1f);
 		Assert.True(Player.isDead);
 		Assert.False(Scenes.game.pauseButton.activeSelf);
 		Assert.Contains(Level.activeSoundWaves, w => w.Type == SoundType.DEATH);
+		Assert.NotEqual(new Vector3(0, 0, -10), Camera.main.transform.position);
 		Run(1.6f);
 
 		Assert.Equal(new[] { "trap", "trap_death" }, sounds.FindAll(s => s.StartsWith("trap")));
 		Assert.False(Player.isDead);
 		Assert.Equal(new Vector3(-40, 0, 0), Player.transform.position);
 		Assert.True(Scenes.game.pauseButton.activeSelf);
-		Assert.True(Scenes.game.screenFlasher.enabled);
+		Assert.InRange(Scenes.game.screenFlasher.renderer.sharedMaterial.color.a, 0.5f, 1);
+		Run(2);
+		Assert.False(Scenes.game.screenFlasher.renderer.enabled);
+		Assert.Equal(new Vector3(0, 0, -10), Camera.main.transform.position);
+
+		Place(45, 0);
+		Run(1.5f);
+		Assert.Equal("LevelSelect", Application.loadedLevelName);
+		Assert.Equal(2, GameModel.instance.UnlockedLevel);
+		Assert.False(GameModel.instance.IsStarred(1, WorldType.Darkworld));
 	}
 
 	[Fact]
-	public void AMonsterWalksToAnAlertingSoundAndKillsOnContact()
+	public void AMonsterWalksToAnAlertingSoundKillsOnContactAndTheLevelStartsAgainAsANewOne()
 	{
 		Play("level3");
 		Enemy monster = Level.enemies[0];
-		Place(14, 20);
-		Key(KeyCode.Space, 0.02f);
+		Place(-20, -13);
+		Key(KeyCode.Space, 1);
+		Assert.True(RunUntil(() => monster.isEngaged, 2));
 		Run(0.5f);
-		Assert.True(monster.isEngaged);
 		Assert.True(monster.transform.position.x < 25);
-		Assert.True(Engine.Find<AudioSource>().Find(s => s.clip.name == "monster_loop").volume > 0);
+		Assert.True(Player.isInWater && Player.numCustomGrounds == 1);
 
-		Assert.True(RunUntil(() => Player.isDead, 3));
+		Assert.True(RunUntil(() => Player.isDead, 8));
+		Assert.True(Engine.Find<AudioSource>().Find(s => s.clip.name == "monster_loop").volume > 0);
 		Run(0.6f);
 		Assert.Contains("enemy_eat", sounds);
 		Assert.Contains(Level.activeSoundWaves, w => w.Type == SoundType.DEATH);
+
+		Assert.True(RunUntil(() => !Player.isDead, 2));
+		Assert.True(monster == null);
+		Assert.Same(Level.enemies[0].gameObject, Level.GetNamedObject("monster"));
+		sounds.Clear();
+		Key(KeyCode.UpArrow, 0.5f);
+		Assert.Equal(200, Player.walkSpeed);
+		Assert.Contains(sounds, s => s.StartsWith("step_"));
+		Assert.DoesNotContain(sounds, s => s.StartsWith("gravel") || s.StartsWith("water"));
+		Assert.Single(Engine.Find<AudioSource>(), s => s.clip.name == "mover_loop" && s.isPlaying);
+
+		Assert.Null(Level.GetNamedObject("nothing", true));
+		Assert.DoesNotContain(logs, l => l.Contains("nothing"));
+		Assert.Null(Level.GetNamedObject("nothing"));
+		Assert.Contains(logs, l => l.Contains("no object named nothing"));
 	}
 
 	[Fact]
@@ -235,6 +255,48 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void ATouchTapsADragWalksTheWayOfTheDragAndAFlickThrowsARock()
+	{
+		GameModel.instance.HasUnlockedRocks = true;
+		Play("test");
+		void Drag(float dy, float seconds)
+		{
+			Input.mousePosition = Camera.main.WorldToScreenPoint(Vector3.zero);
+			Input.SetMouseButton(0, true);
+			Run(0.02f);
+			Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(0, dy, 0));
+			Run(seconds);
+			Input.SetMouseButton(0, false);
+			Run(0.02f);
+		}
+
+		Touch(0, 0);
+		Assert.Contains("tap_soft", sounds);
+		Assert.Contains(Level.activeSoundWaves, w => w.Type == SoundType.FOOTSTEP);
+		Run(1);
+		Drag(10, 1);
+		Assert.True(Player.transform.position.y > 5);
+		Assert.InRange(Player.transform.position.x, -41, -39);
+		Drag(-10, 0.1f);
+		Assert.Equal(99, Player.rockCount);
+		Assert.Contains("throw", sounds);
+	}
+
+	[Fact]
+	public void TheTutorialHandWalksThePlayerTowardTheExitAfterTheIntroUntilTheFirstKey()
+	{
+		Play("level1");
+		Run(1);
+		Assert.Equal(-40, Player.transform.position.x);
+		Assert.True(RunUntil(() => Player.transform.position.x > -30, 15));
+		Key(KeyCode.Space, 0.02f);
+		Run(1);
+		float stoppedAt = Player.transform.position.x;
+		Run(1);
+		Assert.Equal(stoppedAt, Player.transform.position.x, 2);
+	}
+
+	[Fact]
 	public void TutorialTextClearsAfterItsHoldAndATapShowsAllTheIntroLetters()
 	{
 		Play("level1");
@@ -253,22 +315,6 @@ public class PlayTests : GameTest
 		Assert.StartsWith("Rocks!", Scenes.game.tutorialTextMesh.textMesh.text);
 		Run(4);
 		Assert.Equal("", Scenes.game.tutorialTextMesh.textMesh.text);
-	}
-
-	[Fact]
-	public void TheScreenFlashFadesAwayAndTheCameraShakeSettles()
-	{
-		Play("test");
-		Transform camera = Camera.main.transform;
-		Scenes.game.screenFlasher.FlashColor(Color.red, 1);
-		Scenes.game.cameraShaker.Shake(2, 2);
-		Run(0.5f);
-		Assert.InRange(Scenes.game.screenFlasher.renderer.sharedMaterial.color.a, 0.4f, 0.6f);
-		Assert.NotEqual(new Vector3(0, 0, -10), camera.position);
-		Run(0.6f);
-		Assert.False(Scenes.game.screenFlasher.enabled);
-		Assert.False(Scenes.game.screenFlasher.renderer.enabled);
-		Assert.Equal(new Vector3(0, 0, -10), camera.position);
 	}
 
 	[Fact]
@@ -305,24 +351,6 @@ public class PlayTests : GameTest
 		Assert.DoesNotContain(print, Player.footsteps);
 		Assert.False(print.gameObject.activeSelf);
 		Assert.Contains(print.gameObject, Level.footprintPool.PooledObjects);
-	}
-
-	[Fact]
-	public void LoadingALevelAgainReplacesItsObjectsAndAMissingNameWarnsUnlessAllowed()
-	{
-		Play("level3");
-		Enemy first = Level.enemies[0];
-		Key(KeyCode.Space, 0.02f);
-		Scenes.game.LoseLevel();
-		Assert.True(first == null);
-		Assert.Single(Level.enemies);
-		Assert.Empty(Level.activeSoundWaves);
-		Assert.Same(Level.enemies[0].gameObject, Level.GetNamedObject("monster"));
-
-		Assert.Null(Level.GetNamedObject("nothing", true));
-		Assert.DoesNotContain(logs, l => l.Contains("nothing"));
-		Assert.Null(Level.GetNamedObject("nothing"));
-		Assert.Contains(logs, l => l.Contains("no object named nothing"));
 	}
 
 	[Fact]

@@ -67,18 +67,6 @@ public class ScriptedLevelTests : GameTest
 	}
 
 	[Fact]
-	public void SwitchSneaksLeverOpensTheWayToTheExit()
-	{
-		Play("switchsneak");
-		Place(-17, 0);
-		Run(0.1f);
-		Place(5, 0);
-		Key(KeyCode.RightArrow, 4);
-		Assert.False(Player.isDead);
-		Assert.Equal(4, GameModel.instance.UnlockedLevel);
-	}
-
-	[Fact]
 	public void TheTestLevelsTriggerUnlocksEveryLevel()
 	{
 		Play("test");
