@@ -18,7 +18,6 @@ public class FootprintController : MonoBehaviour
 	[HideInInspector] public float shadowLifetime;
 	[HideInInspector] public float alphaCap = 1f;
 	[HideInInspector] public Color color;
-	[HideInInspector] public FootprintType type;
 
 	private LevelBuilder level;
 	private List<FootprintController> list;
@@ -27,7 +26,6 @@ public class FootprintController : MonoBehaviour
 	{
 		this.level = level;
 		this.list = list;
-		this.type = type;
 		this.color = color;
 		transform.position = position;
 		transform.rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, Vector3.forward);

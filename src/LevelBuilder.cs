@@ -16,7 +16,6 @@ public class LevelBuilder : MonoBehaviour
 	public List<AudioClip> groundSounds = new List<AudioClip>();
 
 	[HideInInspector] public string levelName;
-	[HideInInspector] public WorldType worldType;
 	[HideInInspector] public JsonObject levelData;
 
 	[HideInInspector] public List<Enemy> enemies = new List<Enemy>();
@@ -39,7 +38,6 @@ public class LevelBuilder : MonoBehaviour
 	public void LoadLevel(BaseLevelController levelController, WorldType worldType, bool initController)
 	{
 		Clear();
-		this.worldType = worldType;
 		levelName = levelController.levelName;
 		levelData = JsonObject.FromJSON((Resources.Load("Levels/" + levelName) as TextAsset).text);
 		levelRoot = new GameObject(levelName).transform;

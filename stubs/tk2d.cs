@@ -5,7 +5,8 @@ using UnityEngine;
 
 public class tk2dBaseSprite : MonoBehaviour
 {
-	public enum Anchor { LowerLeft, LowerCenter, LowerRight, MiddleLeft, MiddleCenter, MiddleRight, UpperLeft, UpperCenter, UpperRight }
+	// Its place among tk2d's nine anchors, lower row first: GetNormalizedAnchor reads the value.
+	public enum Anchor { LowerCenter = 1 }
 
 	public Vector3 scale = Vector3.one;
 	public Color color = Color.white;
@@ -16,10 +17,9 @@ public class tk2dSprite : tk2dBaseSprite { }
 
 public class tk2dSlicedSprite : tk2dBaseSprite
 {
-	public float borderLeft, borderBottom, borderRight, borderTop;
+	public float borderLeft;
 
-	public void SetBorder(float left, float bottom, float right, float top) =>
-		(borderLeft, borderBottom, borderRight, borderTop) = (left, bottom, right, top);
+	public void SetBorder(float left, float bottom, float right, float top) => borderLeft = left;
 }
 
 public class tk2dTextMesh : MonoBehaviour

@@ -1,5 +1,10 @@
-// Stand-in for the Unity engine's player loop, which is not here: Engine runs the frames, scenes,
-// lifecycle messages, coroutines and Instantiate for the host (host/) and the tests.
+// Stand-in for the Unity engine's player loop, which is not here, and its static classes. Engine
+// runs for the host (host/) and the tests: the frame loop (Start, FixedUpdate and the physics step,
+// Update, coroutines, Invoke, destroys), scenes and their loading, the lifecycle messages (Awake,
+// OnEnable, Start, OnDisable, OnDestroy), SendMessage's delivery, Instantiate, and reports of the
+// log, played sounds and scene loads. Also here: Time, Input and KeyCode, SystemLanguage,
+// Application (the language read from LANG), SleepTimeout, Screen, Debug (to the log), Gizmos
+// (drawing nothing) and Camera (orthographic, one pixel a unit).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -354,7 +359,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { None, Escape, Space, LeftShift, A, D, R, S, W, UpArrow, DownArrow, LeftArrow, RightArrow }
+	public enum KeyCode { Escape, Space, LeftShift, A, D, R, S, W, UpArrow, DownArrow, LeftArrow, RightArrow }
 
 	/// <summary>Input is state that the host sets between frames; Down and Up hold for one frame.</summary>
 	public static class Input
@@ -383,11 +388,11 @@ namespace UnityEngine
 		internal static void Reset() { held.Clear(); EndFrame(); mousePosition = Vector3.zero; }
 	}
 
-	public enum SystemLanguage { English, French, German, Italian, Portuguese, Spanish, Dutch, Japanese, Russian, Chinese, Unknown }
+	public enum SystemLanguage { English, French, German, Italian, Portuguese, Spanish, Japanese, Unknown }
 
 	public static class Application
 	{
-		static readonly string[] codes = { "en", "fr", "de", "it", "pt", "es", "nl", "ja", "ru", "zh" };
+		static readonly string[] codes = { "en", "fr", "de", "it", "pt", "es" };
 		public static string loadedLevelName;
 		public static int targetFrameRate;
 		public static bool isPlaying => true;
@@ -395,7 +400,7 @@ namespace UnityEngine
 		public static void LoadLevel(string name) => Engine.LoadLevel(name);
 		public static void Quit() => Engine.quitRequested = true;
 
-		/// <summary>Read from LANG, as "fr_FR.UTF-8".</summary>
+		/// <summary>Read from LANG, as "fr_FR.UTF-8"; Unknown for a language the game has no text in.</summary>
 		public static SystemLanguage systemLanguage
 		{
 			get

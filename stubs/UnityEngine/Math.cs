@@ -163,19 +163,19 @@ namespace UnityEngine
 		public static int Range(int min, int max) => max > min ? generator.Next(min, max) : min;
 	}
 
-	public struct Keyframe
-	{
-		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value, float inTangent = 0, float outTangent = 0)
-		{
-			this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-		}
-	}
-
 	public class AnimationCurve
 	{
-		public Keyframe[] keys;
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+		struct Keyframe
+		{
+			public float time, value, inTangent, outTangent;
+			public Keyframe(float time, float value, float inTangent, float outTangent)
+			{
+				this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
+			}
+		}
+
+		readonly Keyframe[] keys;
+		AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
 		public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
 		{
@@ -186,7 +186,6 @@ namespace UnityEngine
 		// Cubic Hermite between the two keys around t; held flat before the first key and after the last.
 		public float Evaluate(float t)
 		{
-			if (keys.Length == 0) return 0;
 			if (t <= keys[0].time) return keys[0].value;
 			for (int i = 1; i < keys.Length; i++)
 			{

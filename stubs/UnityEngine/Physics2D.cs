@@ -105,7 +105,7 @@ namespace UnityEngine
 
 	public class Rigidbody2D : Component
 	{
-		public float mass = 1, drag, gravityScale = 1;
+		public float drag, gravityScale = 1;
 		public bool isKinematic;
 		public Vector2 velocity;
 		internal Vector2 force;
@@ -113,7 +113,7 @@ namespace UnityEngine
 
 		public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
 		{
-			if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f;
+			if (mode == ForceMode2D.Impulse) velocity += f; else force += f;
 		}
 
 		public void MovePosition(Vector2 position) => moveTo = position;
@@ -123,12 +123,11 @@ namespace UnityEngine
 	{
 		public Collider2D collider;
 		public Vector2 point, normal;
-		public float distance;
 	}
 
 	public struct ContactPoint2D
 	{
-		public Vector2 point, normal;
+		public Vector2 normal;
 	}
 
 	public class Collision2D
@@ -147,13 +146,13 @@ namespace UnityEngine
 
 		static List<RaycastHit2D> Cast(Vector2 origin, Vector2 direction, float distance, int mask)
 		{
-			var hits = new List<RaycastHit2D>();
+			var hits = new List<(float t, RaycastHit2D hit)>();
 			Vector2 dir = direction.normalized;
 			foreach (Collider2D c in colliders)
 				if (OnMask(c, mask) && c.Ray(origin, dir, out float t, out Vector2 n) && t <= distance)
-					hits.Add(new RaycastHit2D { collider = c, point = origin + dir * t, normal = n, distance = t });
-			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
-			return hits;
+					hits.Add((t, new RaycastHit2D { collider = c, point = origin + dir * t, normal = n }));
+			hits.Sort((a, b) => a.t.CompareTo(b.t));
+			return hits.ConvertAll(h => h.hit);
 		}
 
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
@@ -173,7 +172,7 @@ namespace UnityEngine
 		/// <summary>Moves the bodies, pushes dynamic ones out of solid colliders and sends the messages.</summary>
 		internal static void Step(float dt)
 		{
-			var contacts = new List<(GameObject body, Collider2D other, Vector2 normal, Vector2 point)>();
+			var contacts = new List<(GameObject body, Collider2D other, Vector2 normal)>();
 			var now = new HashSet<(Collider2D, Collider2D)>();
 			foreach (Rigidbody2D body in Engine.Find<Rigidbody2D>())
 			{
@@ -185,7 +184,7 @@ namespace UnityEngine
 					body.moveTo = null;
 					continue;
 				}
-				body.velocity = (body.velocity + body.force / body.mass * dt) * (1 / (1 + dt * body.drag));
+				body.velocity = (body.velocity + body.force * dt) * (1 / (1 + dt * body.drag));
 				body.force = Vector2.zero;
 				t.position += (Vector3)(body.velocity * dt);
 				foreach (Collider2D own in body.gameObject.GetComponents<Collider2D>())
@@ -203,15 +202,15 @@ namespace UnityEngine
 							t.position += (Vector3)(n * depth);
 							float into = Vector2.Dot(body.velocity, n);
 							if (into < 0) body.velocity -= n * into;
-							contacts.Add((body.gameObject, other, n, (Vector2)t.position - n * depth));
+							contacts.Add((body.gameObject, other, n));
 						}
 					}
 				}
 			}
 			foreach (var c in contacts)
 			{
-				Engine.Send(c.body, "OnCollisionStay2D", new Collision2D { collider = c.other, contacts = new[] { new ContactPoint2D { point = c.point, normal = c.normal } } });
-				Engine.Send(c.other.gameObject, "OnCollisionStay2D", new Collision2D { collider = c.body.GetComponent<Collider2D>(), contacts = new[] { new ContactPoint2D { point = c.point, normal = -c.normal } } });
+				Engine.Send(c.body, "OnCollisionStay2D", new Collision2D { collider = c.other, contacts = new[] { new ContactPoint2D { normal = c.normal } } });
+				Engine.Send(c.other.gameObject, "OnCollisionStay2D", new Collision2D { collider = c.body.GetComponent<Collider2D>(), contacts = new[] { new ContactPoint2D { normal = -c.normal } } });
 			}
 			foreach (var pair in now)
 			{
