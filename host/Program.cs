@@ -19,7 +19,13 @@ static class Program
 			Console.WriteLine("scene " + name);
 			listUiAfterFrame = Engine.frameCount + 1;
 		};
-		Application.LoadLevel(args.Length > 0 ? args[0] : "Title");
+		string scene = args.Length > 0 ? args[0] : "Title";
+		if (!Scenes.builders.ContainsKey(scene))
+		{
+			Console.Error.WriteLine("no scene named " + scene + "; the scenes are " + string.Join(", ", Scenes.builders.Keys));
+			return 1;
+		}
+		Application.LoadLevel(scene);
 		Run(0);
 
 		string line;

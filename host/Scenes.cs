@@ -14,11 +14,14 @@ public static class Scenes
 	public static LevelBuilder level;
 	public static TitleController title;
 
+	public static readonly Dictionary<string, System.Action> builders = new Dictionary<string, System.Action>
+	{
+		["Title"] = BuildTitle, ["Game"] = BuildGame, ["LevelSelect"] = BuildLevelSelect,
+	};
+
 	public static void Register()
 	{
-		Engine.RegisterScene("Title", BuildTitle);
-		Engine.RegisterScene("Game", BuildGame);
-		Engine.RegisterScene("LevelSelect", BuildLevelSelect);
+		foreach (KeyValuePair<string, System.Action> scene in builders) Engine.RegisterScene(scene.Key, scene.Value);
 	}
 
 	// The same name gives the same clip in every scene, as one asset would.
