@@ -79,8 +79,8 @@ public class SoundWave
 	}
 
 	/// <summary>
-	/// The wave shows the colour of the areas it has crossed (an exit before a trap before water), else its
-	/// own; it fades with its remaining life where scaleColor is set.
+	/// The wave shows the colour of the areas it has crossed (an exit before a trap before water),
+	/// else its own; it fades with its remaining life where scaleColor is set.
 	/// </summary>
 	public void UpdateAreaColor()
 	{
