@@ -98,7 +98,8 @@ public class GameController : MonoBehaviour
 		{
 			model.SetStarred(index, model.CurrentWorldType);
 		}
-		if (player.rockCount > 0)
+		// Rocks held, or the level's rock pickups taken and thrown, unlock them.
+		if (player.rockCount > 0 || level.levelData.Contains("rocks") && level.rockPickups.Count == 0)
 		{
 			model.HasUnlockedRocks = true;
 		}

@@ -146,6 +146,10 @@ public class ObjectMover : MonoBehaviour, ISwitchable {
 
   void FixedUpdate()
   {
+    // With no waypoints there is nothing to move toward.
+    if (nextWaypoint == null) {
+      return;
+    }
     // Progress per step is speed over segment length, e.g. speed 10 over 5 units gives 2 per
     // second; a zero-length segment divides by zero.
     float distThisFrame = Time.fixedDeltaTime * (nextWaypoint.speed / distToNext);

@@ -70,7 +70,7 @@ public class ObjectPool : MonoBehaviour {
 		for ( int i=0; i<transform.childCount; ++i ) {
 			Transform c = transform.GetChild(i);
 			// recycle
-			if ( c.gameObject.activeSelf ) {
+			if ( c.gameObject.activeSelf && !pooledObjects.Contains(c.gameObject) ) {
 				PutObject(c.gameObject);
 			}
 		}

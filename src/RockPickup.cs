@@ -14,7 +14,7 @@ public class RockPickup : MonoBehaviour
     {
       // The pickup removes itself from the level list before being destroyed so no stale reference
       // remains.
-      player.PickupRocks(9999);        
+      player.PickupRocks(rockCount);        
       gameController.level.rockPickups.Remove(this);
       Destroy(gameObject);
     }

@@ -57,13 +57,13 @@ public class SurroundedSneakLevelController : BaseLevelController
 		nmeMarkerTwo = gameController.level.GetMarkerPos("nme_wp2");
 		nmeMarkerThree = gameController.level.GetMarkerPos("nme_wp3");
 
-		// Each entry of the trigger starts another sequence coroutine, since nothing unsubscribes
-		// or guards against repeats.
+		// The first entry of the trigger starts the sequence; the handler then unsubscribes.
 		gameController.level.GetTrigger("cavein_trigger").OnEnterTrigger += HandleOnEnterTrigger;
 	}
 
 	void HandleOnEnterTrigger (ScriptTrigger obj)
 	{
+		obj.OnEnterTrigger -= HandleOnEnterTrigger;
 		// Run on the enemy so the sequence stops if the enemy object is destroyed or disabled.
 		nme.StartCoroutine(NMESequence());
 	}

@@ -12,11 +12,16 @@ public class ScriptedLevelTests : GameTest
 		Enemy monster = Named<Enemy>("nme");
 		Transform decoy = Named<FootstepGenerator>("footsteps").transform;
 		Assert.False(monster.IsActive);
-		Run(5.1f);
+		Place(-20, 0);
+		Run(0.1f);
+		Place(-40, 0);
+		Run(5);
 		Assert.False(Named<HiddenArea>("rubble").IsActive);
 		Assert.True(RunUntil(() => Named<HiddenArea>("rubble").IsActive, 2));
 		Assert.Equal(Level.GetMarkerPos("footsteps_wp1"), decoy.position);
 		Assert.Contains(Level.activeSoundWaves, w => w.Type == SoundType.FOOTSTEP);
+		Run(0.5f);
+		Assert.True(Named<HiddenArea>("rubble").IsActive);
 
 		Assert.True(RunUntil(() => monster.IsActive, 2));
 		Vector3 woke = monster.transform.position;
