@@ -96,6 +96,15 @@ public class IntroText : MonoBehaviour
 	{
 		this.isSkippable = isSkippable;
 
+		// The lines and letter delays of an earlier sequence are dropped.
+		foreach (var line in lines)
+		{
+			Destroy(line.gameObject);
+		}
+		lines.Clear();
+		introDelay = 0;
+		state = 0;
+
 		string[] lineStrings = text.Split('\n');
 
 		// A sequence started right after a skip keeps its current vertical position.
@@ -119,10 +128,10 @@ public class IntroText : MonoBehaviour
 
 		// introDelay now holds the total scheduled delay of every letter, so the hold starts once
 		// the last letter has finished fading in.
-		holdTime += characterTweenSettings.duration + introDelay;
+		float hold = holdTime + characterTweenSettings.duration + introDelay;
 
 		float currTime = Time.time;
-		while (Time.time < currTime + holdTime)
+		while (Time.time < currTime + hold)
 		{
 			if (isSkipping || skippedFadeOut)
 			{

@@ -28,14 +28,16 @@ public class TutorialText : MonoBehaviour
             return;
         }
 
+        // New text stops an earlier sequence and its fades, so they cannot clear or overwrite it.
+        StopAllCoroutines();
+        Go.killAllTweensWithTarget(textMesh);
+
         if (instant)
         {
             textMesh.text = txt;
             meshRenderer.enabled = !string.IsNullOrEmpty(txt);
             return;
         }
-
-        meshRenderer.enabled = true;
 
         StartCoroutine(TextSequence(txt, holdDuration));
     }

@@ -132,12 +132,12 @@ public class PlayTests : GameTest
 	{
 		Play("level2");
 		Key(KeyCode.RightArrow, 0.5f);
-		Assert.Equal(9999, Player.rockCount);
+		Assert.Equal(1, Player.rockCount);
 		Assert.Empty(Level.rockPickups);
 		Run(1);
 		Vector3 from = Player.transform.position;
 		Key(KeyCode.R, 0.02f);
-		Assert.Equal(9998, Player.rockCount);
+		Assert.Equal(0, Player.rockCount);
 		Run(2.5f);
 		Assert.Contains("rock_hit", sounds);
 		Assert.Contains(Level.activeSoundWaves, w => w.shouldAlertEnemy && w.originalPosition.x > from.x + 5);
@@ -169,7 +169,10 @@ public class PlayTests : GameTest
 		Play("level3");
 		HiddenArea door = Level.GetNamedObject("door").GetComponent<HiddenArea>();
 		AudioSource loop = Engine.Find<AudioSource>().Find(s => s.clip.name == "mover_loop");
+		GameObject still = new GameObject("still");
+		still.AddComponent<ObjectMover>().Init(new ObjectMoverWaypoint[0], Level, still.transform);
 		Run(0.1f);
+		Assert.DoesNotContain(logs, l => l.StartsWith("error"));
 		Assert.Equal(0, loop.volume);
 		Place(12, 23);
 		Run(4.9f);
@@ -309,12 +312,29 @@ public class PlayTests : GameTest
 		Assert.All(lines, l => Assert.Equal(1, l.GetAlphaForCharacter(l.NumTotalCharacters() - 1)));
 		Assert.Empty(Level.activeSoundWaves);
 
+		// A second sequence replaces the old lines, starts its letters at once and holds as long.
+		Assert.True(RunUntil(() => Player.inputEnabled, 15));
+		IntroText intro = Scenes.game.introText;
+		intro.StartCoroutine(intro.ShowTextSequence("a b"));
+		Run(0.4f);
+		tk2dTextMesh line = Assert.Single(intro.GetComponentsInChildren<tk2dTextMesh>());
+		Assert.Equal(1, line.GetAlphaForCharacter(0));
+		Assert.Equal(3, intro.holdTime);
+
 		Play("level2");
 		Key(KeyCode.RightArrow, 0.5f);
 		Run(2.5f);
 		Assert.StartsWith("Rocks!", Scenes.game.tutorialTextMesh.textMesh.text);
 		Run(4);
 		Assert.Equal("", Scenes.game.tutorialTextMesh.textMesh.text);
+
+		// New text during another text's hold is not cleared by it.
+		TutorialText tutorial = Scenes.game.tutorialTextMesh;
+		tutorial.SetTutorialText("a", false, 1);
+		Run(1.5f);
+		tutorial.SetTutorialText("b");
+		Run(3);
+		Assert.Equal("b", tutorial.textMesh.text);
 	}
 
 	[Fact]
