@@ -459,8 +459,8 @@ public class Enemy : MonoBehaviour, ISwitchable
         // Perpendicular to the enemy-to-player direction, used to spread the splatter sideways.
         Vector3 otherDirection = new Vector3(direction.y, -direction.x, direction.z);
 
-        // Set the enemy target position to the midpoint
-        SetTargetPosition((level.gameController.player.transform.position+_xform.position)*0.5f);
+        // Set the enemy target position to the midpoint; SetTargetPosition ignores it while killing
+        targetPosition = (level.gameController.player.transform.position+_xform.position)*0.5f;
 
         level.gameController.player.Die(PlayerController.DeathType.Monster, gameObject);
 

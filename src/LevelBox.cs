@@ -223,8 +223,7 @@ public class LevelBox : MonoBehaviour
 		starSprite.gameObject.SetActive(true);
 		starSprite.Alpha = 0;
 		
-		// Always uses the light-world star alpha, whichever world is unlocking.
-		starSprite.TweenAlpha(LightStarAlpha, 1, GoEaseType.ExpoOut);
+		starSprite.TweenAlpha(isLightWorld ? LightStarAlpha : StarAlpha, 1, GoEaseType.ExpoOut);
 		
 		yield return new WaitForSeconds(1);
 	}
